@@ -1,5 +1,7 @@
 using System;
+using System.Data;
 using PageAcc.BusinessFacade;
+using VelveVia;
 using Xunit;
 
 // 所有测试共用测试输出目录中的 config.dat
@@ -19,6 +21,9 @@ namespace PageAcc.Tests
 			Assert.True(UserInfoRules.InsertUserInfo(name, "pw", out err), err);
 			Assert.False(UserInfoRules.InsertUserInfo(name, "pw", out err));
 			Assert.Equal("用户已经存在，请重新输入！", err);
+			DataSet ds;
+			Assert.True(OleDBCommon.ExecuteDataset("select [Password] from PAGEACC_UserInfo where UserName='" + name + "'", AppSettings.ConnectionString, out ds, out err), err);
+			Assert.NotEqual("pw", ds.Tables[0].Rows[0][0].ToString());
 
 			Assert.False(UserInfoRules.UserLogin(name + "x", "pw", out userID, out isAdmin, out err));
 			Assert.Equal("用户不存在！", err);

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.OleDb;
+using System.Security.Cryptography;
 using VelveVia;
 
 namespace PageAcc.BusinessFacade
@@ -37,7 +38,7 @@ namespace PageAcc.BusinessFacade
 			strSql="insert into PAGEACC_UserInfo(UserName,[Password],AddTime,UpdateTime)values(@UserName,@Password,@AddTime,@UpdateTime);";
 			OleDbParameter[] paraNew=new OleDbParameter[4];
 			paraNew[0]=new OleDbParameter("@UserName", UserName);
-			paraNew[1]=new OleDbParameter("@Password", Password);
+			paraNew[1]=new OleDbParameter("@Password", HashPassword(Password, null));
 			paraNew[2]=new OleDbParameter("@AddTime", DateTime.Now);
 			paraNew[3]=new OleDbParameter("@UpdateTime", DateTime.Now);
 			return OleDBCommon.ExecuteNonQuery(strSql, AppSettings.ConnectionString, ref paraNew, out ErrorMessage);
@@ -55,7 +56,7 @@ namespace PageAcc.BusinessFacade
 
 			OleDbParameter[] paraConfig=new OleDbParameter[3];
 			paraConfig[0]=new OleDbParameter("@Password", OleDbType.VarChar, 50);
-			paraConfig[0].Value=Password;
+			paraConfig[0].Value=HashPassword(Password, null);
 			paraConfig[1]=new OleDbParameter("@UpdateTime", OleDbType.Date);
 			paraConfig[1].Value=DateTime.Now;
 			paraConfig[2]=new OleDbParameter("@UserName", OleDbType.VarChar, 50);
@@ -90,7 +91,8 @@ namespace PageAcc.BusinessFacade
 					ErrorMessage="用户不存在！";
 					return false;
 				}
-				if (Password!=myDs.Tables[0].Rows[0]["Password"].ToString())
+				string savedPassword=myDs.Tables[0].Rows[0]["Password"].ToString();
+				if (savedPassword.Length!=48 || HashPassword(Password, Convert.FromBase64String(savedPassword.Substring(0, 24)))!=savedPassword)
 				{
 					ErrorMessage="密码错误！";
 					return false;
@@ -101,6 +103,18 @@ namespace PageAcc.BusinessFacade
 			}
 			ErrorMessage="系统错误！";
 			return false;
+		}
+
+		/// <summary>
+		/// 密码加盐散列（PBKDF2）
+		/// </summary>
+		/// <param name="Password">密码</param>
+		/// <param name="Salt">盐，为null时随机生成</param>
+		/// <returns>盐与散列值的Base64串，共48位</returns>
+		private static string HashPassword(string Password, byte[] Salt)
+		{
+			Rfc2898DeriveBytes pbkdf2=Salt==null ? new Rfc2898DeriveBytes(Password, 18, 10000, HashAlgorithmName.SHA256) : new Rfc2898DeriveBytes(Password, Salt, 10000, HashAlgorithmName.SHA256);
+			return Convert.ToBase64String(pbkdf2.Salt)+Convert.ToBase64String(pbkdf2.GetBytes(18));
 		}
 	}
 }
