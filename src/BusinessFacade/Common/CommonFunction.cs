@@ -27,7 +27,7 @@ namespace PageAcc.BusinessFacade
 		{
 			try
 			{
-				return (string)GetAppSettingValue("CheckLogTimePointFile",typeof(string));
+				return (string)GetAppSettingValue("CheckLogTimePointFile",typeof(string)) ?? @"c:\PageAccLog.dat";
 
 			}
 			catch
@@ -72,7 +72,7 @@ namespace PageAcc.BusinessFacade
 		
 			string strreturl="";
 		
-			if(url.IndexOf("http://")>=0)
+			if(url.IndexOf("http://")>=0 || url.IndexOf("https://")>=0)
 			{
 				strreturl=url;
 			}
