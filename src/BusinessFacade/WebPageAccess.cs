@@ -80,7 +80,7 @@ namespace PageAcc.BusinessFacade
 			if (!Directory.Exists(Path.GetDirectoryName(filename)))
 				Directory.CreateDirectory(Path.GetDirectoryName(filename));
 			Encoding enc=System.Text.Encoding.GetEncoding("gb2312");
-			StreamWriter tw=new StreamWriter(filename, false, enc);;
+			StreamWriter tw=new StreamWriter(filename, false, enc);
 			try
 			{
 				tw.Write(document);

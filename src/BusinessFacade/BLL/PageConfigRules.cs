@@ -209,7 +209,6 @@ namespace PageAcc.BusinessFacade
 		public static bool DeletePageConfigByID(int PageID)
 		{
 			string errmessage;
-			DataSet ds = new DataSet();
 			return OleDBCommon.ExecuteNonQuery(string.Format("delete from PAGEACC_Config where PageID={0}",PageID),AppSettings.ConnectionString,out errmessage);
 			
 		}

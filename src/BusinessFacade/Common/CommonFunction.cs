@@ -128,13 +128,11 @@ namespace PageAcc.BusinessFacade
 		private static string MD5(string str)
 		{
 
-			string cl = str;
-		
 			MD5CryptoServiceProvider x = new MD5CryptoServiceProvider();
 			byte[] s,bytHash;
 			
 			string pwd = null;
-			s = System.Text.Encoding.UTF8.GetBytes(cl);
+			s = System.Text.Encoding.UTF8.GetBytes(str);
 			
 			bytHash=x.ComputeHash(s);
 			x.Clear();

@@ -16,7 +16,7 @@ namespace PageAcc.BusinessFacade
 				{	
 					System.Reflection.Assembly asmb;
 					asmb=System.Reflection.Assembly.GetExecutingAssembly();
-					string strpath=System.IO.Path.GetDirectoryName(asmb.Location)+@"\config.dat";;
+					string strpath=System.IO.Path.GetDirectoryName(asmb.Location)+@"\config.dat";
 					return "Provider=Microsoft.Jet.OLEDB.4.0;Data Source="+strpath+";Persist Security Info=False;Jet OLEDB:Database Password=<database-password>;";
 				}
 				catch
