@@ -146,14 +146,14 @@ namespace PageAcc.BusinessFacade
 				}
 				
 				//读发布的文件
-				StreamReader reader1=File.OpenText(filename);
+				StreamReader fileReader=File.OpenText(filename);
 				try
 				{
-					result=reader1.ReadToEnd();
+					result=fileReader.ReadToEnd();
 				}
 				finally
 				{
-					reader1.Close();
+					fileReader.Close();
 				}
 			}
 			catch (Exception ex)

@@ -128,22 +128,22 @@ namespace PageAcc.BusinessFacade
 		private static string MD5(string str)
 		{
 
-			MD5CryptoServiceProvider x = new MD5CryptoServiceProvider();
+			MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
 			byte[] s,bytHash;
 			
-			string pwd = null;
+			string hash = null;
 			s = System.Text.Encoding.UTF8.GetBytes(str);
 			
-			bytHash=x.ComputeHash(s);
-			x.Clear();
+			bytHash=md5.ComputeHash(s);
+			md5.Clear();
 			for(int i=0;i<bytHash.Length;i++)
 			{ 
 				if(bytHash[i].ToString("x").Length==1)
-					pwd+="0"+bytHash[i].ToString("x"); 
+					hash+="0"+bytHash[i].ToString("x"); 
 				else 
-					pwd+=bytHash[i].ToString("x"); 
+					hash+=bytHash[i].ToString("x"); 
 			}
-			return pwd.ToUpper();
+			return hash.ToUpper();
 		}
 
 		public static string GetHashValue(string s)
