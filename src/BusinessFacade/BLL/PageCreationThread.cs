@@ -86,10 +86,10 @@ namespace PageAcc.BusinessFacade
 		private System.Threading.ThreadPriority GetPriority()
 		{
 			int priority=config.Priority;
-			if(priority<0)
-				priority=0;
-			else if(priority>4)
-				priority=4;
+			if(priority<(int)ThreadPriority.Lowest)
+				priority=(int)ThreadPriority.Lowest;
+			else if(priority>(int)ThreadPriority.Highest)
+				priority=(int)ThreadPriority.Highest;
 			return (ThreadPriority)priority;
             
 		}
